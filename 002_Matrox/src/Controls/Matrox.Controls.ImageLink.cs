@@ -307,9 +307,9 @@ namespace Matrox.Controls
 	
 		public void PerformClick()
 		{
-			// Like a mouse click this is ignored when the control cannot be selected, but focus
+			// Like a mouse click this is ignored when the link cannot be selected, but focus
 			// does not move.
-			if( CanSelect )
+			if( LinkLabelInternal.CanSelect )
 				OnClick( new EventArgs() );
 		}
 

@@ -14,6 +14,7 @@ namespace Matrox.PrecisionCAD
 		public const int MOVEFILE_WRITE_THROUGH = 0x00000008;
 
 		public const int REG_OPTION_VOLATILE            = 0x00000001;
+		public const int ERROR_SUCCESS                  = 0;
 		/// <summary>
 		/// 0x80000002 is out of int range, hence uint; Main passes the same value through an
 		/// unchecked cast.

@@ -100,7 +100,7 @@ namespace Matrox.PrecisionCAD.Wizard
 			this.LabelWarning.Size = new System.Drawing.Size(488, 80);
 			this.LabelWarning.TabIndex = 8;
 			this.LabelWarning.Text = "A Matrox PrecisionCAD driver has been copied to the specified path, but because c" +
-				"ertain entries weren\\\'t found in the Windows registry, new registry information" +
+				"ertain entries weren\'t found in the Windows registry, new registry information" +
 				" wasn\'t be copied. You\'ll need to manually configure your Matrox PrecisionCAD d" +
 				"river in your Autodesk program. For more information on how to manually install" +
 				" the driver, see the \"Readme\" file included with this driver.";

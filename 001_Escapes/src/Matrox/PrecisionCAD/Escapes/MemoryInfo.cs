@@ -11,6 +11,30 @@ namespace Matrox.PrecisionCAD.Escapes {
     /// </summary>
     public int Size { get { return (int)((uint)(mpoOut->VideoMem + mpoOut->AGPMem) >> 20); } }
 
+    #region Constructors
+
+    /// <summary>
+    /// Asks the display's driver for its memory; when it does not answer, Size is 0.
+    /// </summary>
+    public MemoryInfo(Escape poEscape) {
+      mpoEscape = poEscape;
+      mpoIn = (GetMemoryInfoIn*)Module.@new((uint)sizeof(GetMemoryInfoIn));
+      mpoOut = (GetMemoryInfoOut*)Module.@new((uint)sizeof(GetMemoryInfoOut));
+      mpoIn->EscapeVersion = QueryVersion.ESCAPEVERSION_CURRENT;
+      *mpoOut = new GetMemoryInfoOut();
+      mpoEscape.Send(ESCAPE_GETMEMORYINFO, sizeof(GetMemoryInfoIn), mpoIn, sizeof(GetMemoryInfoOut), mpoOut);
+    }
+
+    /// <summary>
+    /// Frees the native escape buffers.
+    /// </summary>
+    ~MemoryInfo() {
+      Module.delete(mpoIn);
+      Module.delete(mpoOut);
+    }
+
+    #endregion
+
     #region Fields
 
     Escape                mpoEscape;
@@ -19,6 +43,11 @@ namespace Matrox.PrecisionCAD.Escapes {
     /// </summary>
     GetMemoryInfoIn*      mpoIn;
     GetMemoryInfoOut*     mpoOut;
+
+    /// <summary>
+    /// Escape that asks the driver for the amount of local and AGP memory.
+    /// </summary>
+    public const int ESCAPE_GETMEMORYINFO         = 0x1002;
 
     /// <summary>
     /// Memory type values are single-bit flags, each a distinct power of two.

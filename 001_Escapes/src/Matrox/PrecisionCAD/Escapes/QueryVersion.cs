@@ -22,6 +22,10 @@ namespace Matrox.PrecisionCAD.Escapes {
     public const int MATROXSIG              = 0x1A1A49F8;
     public const int ESCAPEVERSION_CURRENT  = 1;
     /// <summary>
+    /// Escape that asks the driver for its signature and version.
+    /// </summary>
+    public const int ESCAPE_QUERYVERSION    = 0x1001;
+    /// <summary>
     /// Shared by all instances and not synchronized.
     /// </summary>
     public static Hashtable       poQueriedVersions;
@@ -36,6 +40,26 @@ namespace Matrox.PrecisionCAD.Escapes {
     static QueryVersion() {
       // Created once, before first use of the class.
       poQueriedVersions  = new Hashtable();
+    }
+
+    /// <summary>
+    /// Asks the display's driver for its version; when it does not answer, Signature stays 0.
+    /// </summary>
+    public unsafe QueryVersion(Escape poEscape) {
+      mpoEscape = poEscape;
+      mpoIn = (QueryVersionIn*)Module.@new((uint)sizeof(QueryVersionIn));
+      mpoOut = (QueryVersionOut*)Module.@new((uint)sizeof(QueryVersionOut));
+      mpoIn->EscapeVersion = ESCAPEVERSION_CURRENT;
+      *mpoOut = new QueryVersionOut();
+      mpoEscape.Send(ESCAPE_QUERYVERSION, sizeof(QueryVersionIn), mpoIn, sizeof(QueryVersionOut), mpoOut);
+    }
+
+    /// <summary>
+    /// Frees the native escape buffers.
+    /// </summary>
+    unsafe ~QueryVersion() {
+      Module.delete(mpoIn);
+      Module.delete(mpoOut);
     }
 
     #endregion

@@ -76,6 +76,15 @@ namespace PrecisionCAD.Tests
 			timer.Interval = 50;
 			timer.Tick += delegate
 			{
+				if (failure != null)
+				{
+					// Unwinds the program, closing the newest form, box or dialog at each tick.
+					if (Application.OpenForms.Count > 0)
+					{
+						Application.OpenForms[Application.OpenForms.Count - 1].Close();
+					}
+					return;
+				}
 				try
 				{
 					if (taken < steps.Length && steps[taken]())
@@ -90,8 +99,6 @@ namespace PrecisionCAD.Tests
 				catch (Exception ex)
 				{
 					failure = ExceptionDispatchInfo.Capture(ex);
-					timer.Stop();
-					Application.Exit();
 				}
 			};
 			timer.Start();

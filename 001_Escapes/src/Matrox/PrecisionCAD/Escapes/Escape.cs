@@ -33,8 +33,8 @@ namespace Matrox.PrecisionCAD.Escapes {
     /// <param name="ppvoIn">IN : Input buffer.</param>
     /// <param name="piOutSize">IN : Size of the output buffer.</param>
     /// <param name="ppvoOut">OUT : Output buffer, filled by the driver.</param>
-    /// <returns>ExtEscape's result, greater than zero if succesfull; zero when the display has no DC.</returns>
-    public unsafe int Send(int piEscape, int piInSize, void* ppvoIn, int piOutSize, void* ppvoOut) {
+    /// <returns>ExtEscape's result, greater than zero if successful; zero when the display has no DC.</returns>
+    internal unsafe int Send(int piEscape, int piInSize, void* ppvoIn, int piOutSize, void* ppvoOut) {
       IntPtr psDisplay = Marshal.StringToHGlobalAnsi(mpsDisplay);
       IntPtr hdc = Module.CreateDCA((sbyte*)psDisplay, null, null, IntPtr.Zero);
       Marshal.FreeHGlobal(psDisplay);

@@ -204,6 +204,7 @@ namespace PrecisionCAD.Tests
 				{
 					return false;
 				}
+				// Mono's message box draws its text itself and keeps it in this field.
 				FieldInfo text = box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
 				Assert.Equal(EntryPoint.StringManager.GetString(message), text.GetValue(box));
 				foreach (Control control in box.Controls)

@@ -68,6 +68,13 @@ namespace PrecisionCAD.Tests
 					Assert.Equal(other, User.Find<TextBox>(wizard, "TextBoxLocation").Text);
 					Assert.False(InstallEnabled(wizard));
 				}),
+				User.Click("FormWizard", "ImageLinkBack"),
+				User.Page("Welcome", null),
+				User.Click("FormWizard", "ImageLinkNext"),
+				User.Page("Location", delegate(Form wizard)
+				{
+					Assert.False(InstallEnabled(wizard));
+				}),
 				User.Click("FormWizard", "ImageLinkNewLocation"),
 				User.Choose(User.AutoCAD + "/acad.exe"),
 				User.Page("Location", delegate(Form wizard)

@@ -27,11 +27,15 @@ namespace PrecisionCAD.Tests
 		}
 
 		[Fact]
-		public void EachValueOfAnEntryIsRestoredOrDeletedAsRecorded()
+		public void EachEntryAndEachOfItsValuesIsUndoneAsRecorded()
 		{
 			XmlManipulation record = new XmlManipulation(mRecord, true);
 			XmlManipulation.KeyAttributes entry;
 			entry.root = Registry.LocalMachine.Name;
+			entry.name = @"Software\Tests\Created";
+			entry.delete = true;
+			record.AddRegistryEntryToUninstall(entry, UninstallType.Driver);
+			Registry.LocalMachine.CreateSubKey(entry.name).Close();
 			entry.name = @"Software\Tests";
 			entry.delete = false;
 			record.AddRegistryEntryToUninstall(entry, UninstallType.Driver);
@@ -41,12 +45,17 @@ namespace PrecisionCAD.Tests
 			value.action = UninstallAction.Restore;
 			value.originalValue = "7";
 			record.AddRegistryValueToUninstall(value, UninstallType.Driver);
+			value.name = "Binary";
+			value.type = RegistryValueTypes.Binary.ToString();
+			value.originalValue = "255";
+			record.AddRegistryValueToUninstall(value, UninstallType.Driver);
 			value.name = "Deleted";
 			value.action = UninstallAction.Delete;
 			record.AddRegistryValueToUninstall(value, UninstallType.Driver);
 			using (RegistryKey key = Registry.LocalMachine.CreateSubKey(entry.name))
 			{
 				key.SetValue("Restored", 32);
+				key.SetValue("Binary", new byte[] { 1, 2 });
 				key.SetValue("Deleted", 32);
 			}
 
@@ -55,7 +64,9 @@ namespace PrecisionCAD.Tests
 			using (RegistryKey key = Registry.LocalMachine.OpenSubKey(entry.name))
 			{
 				Assert.Equal(7, key.GetValue("Restored"));
+				Assert.Equal(new byte[] { 255 }, key.GetValue("Binary"));
 				Assert.Null(key.GetValue("Deleted"));
+				Assert.Empty(key.GetSubKeyNames());
 			}
 		}
 

@@ -271,6 +271,7 @@ namespace Matrox.Controls
 		private void ImageLink_EnabledChanged(object sender, System.EventArgs args)
 		{
 			PictureBoxInternal.Image = GetImageByState();
+			UpdateCursor();
 		}
 
 		#endregion
@@ -546,7 +547,9 @@ namespace Matrox.Controls
 			{
 				// The previous image and its generated disabled copy are disposed here, so a
 				// caller must not keep using an image once it has been replaced; the control owns
-				// whatever is assigned to it.
+				// whatever is assigned to it. Assigning the image it already holds changes nothing.
+				if( value == mImage )
+					return;
 				ResetImage();
 				mImage = value;
 				// The disabled copy is rebuilt from every new image so the two always match; it is
@@ -590,7 +593,7 @@ namespace Matrox.Controls
 		{
 			get {return mHoveringImage;}
 			// The previous hovering image is disposed before the new one is stored, as with Image.
-			set {ResetHoveringImage(); mHoveringImage = value; PictureBoxInternal.Image = GetImageByState(); UpdateLayout();}
+			set {if( value != mHoveringImage ) ResetHoveringImage(); mHoveringImage = value; PictureBoxInternal.Image = GetImageByState(); UpdateLayout();}
 		}
 
 		public void ResetHoveringImage()
@@ -740,6 +743,7 @@ namespace Matrox.Controls
 
 			// release the graphics object
 			g.Dispose();
+			attributes.Dispose();
 			
 			return disabledImage;
 

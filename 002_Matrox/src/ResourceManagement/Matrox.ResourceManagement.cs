@@ -61,7 +61,9 @@ namespace Matrox.ResourceManagement
 		
 		public static System.Drawing.Icon ReadIcon( Assembly assembly, string imageName )
 		{
-			return new System.Drawing.Icon( SolvitraResourceReader.Read( assembly, imageName ) );
+			// The icon copies the stream's data, so the stream is closed once it is read.
+			using( Stream stream = SolvitraResourceReader.Read( assembly, imageName ) )
+				return new System.Drawing.Icon( stream );
 		}
 
 	}

@@ -217,9 +217,9 @@ namespace Matrox.PrecisionCAD.Uninstaller
                 childElement.AppendChild(childTextNode);
                 valueElement.AppendChild(childElement);
 
-                // Values go under the first child of the registry section, which is the first
-                // entry. An entry must be added before any value, or FirstChild is null.
-                RegistryNode.FirstChild.AppendChild(valueElement);
+                // Values go under the last child of the registry section, which is the entry
+                // added last. An entry must be added before any value, or LastChild is null.
+                RegistryNode.LastChild.AppendChild(valueElement);
 
                 mXmlDocument.Save(mXmlFilename);
             }
@@ -272,6 +272,12 @@ namespace Matrox.PrecisionCAD.Uninstaller
                                     /*File is locked, mark it for reboot deletion*/
                                     Win32.MoveFileEx(reader.Value, null, 4);
                                     // Tells the caller that a restart is needed to finish.
+                                    EntryPoint.Reboot = true;
+                                }
+                                catch(IOException)
+                                {
+                                    /*File is in use, mark it for reboot deletion*/
+                                    Win32.MoveFileEx(reader.Value, null, 4);
                                     EntryPoint.Reboot = true;
                                 }
                                 exit = false;
@@ -343,6 +349,14 @@ namespace Matrox.PrecisionCAD.Uninstaller
                                             keyAttributes.delete = Convert.ToBoolean(reader.Value);
                                         }
                                     }
+
+                                    // An entry without values is an empty element and has no end
+                                    // tag, so it is applied here.
+                                    reader.MoveToElement();
+                                    if(reader.IsEmptyElement)
+                                    {
+                                        UninstallRegistryEntry(keyAttributes);
+                                    }
                                 }
                                 else if(reader.Name == "value")
                                 {
@@ -391,10 +405,10 @@ namespace Matrox.PrecisionCAD.Uninstaller
             RegistryKey keyRoot = GetRegistryRootFromString(attributes.root);
             
             // When delete is false the key is kept and only its listed values are changed.
-            // DeleteSubKey throws when the key is missing or still has subkeys.
+            // A missing key is skipped; DeleteSubKey throws when the key still has subkeys.
             if(keyRoot != null && attributes.delete == true)
             {
-                keyRoot.DeleteSubKey(attributes.name);
+                keyRoot.DeleteSubKey(attributes.name, false);
             }
 
             if(keyRoot != null)
@@ -422,8 +436,8 @@ namespace Matrox.PrecisionCAD.Uninstaller
                     {
                         default:
                         case Constants.UninstallAction.Delete:
-                            // DeleteValue throws when the value does not exist.
-                            key.DeleteValue(keyInfo.name);
+                            // A value that no longer exists is skipped.
+                            key.DeleteValue(keyInfo.name, false);
                         break;
                                 
                         case Constants.UninstallAction.Restore:
@@ -510,9 +524,9 @@ namespace Matrox.PrecisionCAD.Uninstaller
             }
             else if(type.ToLower() == "binary")
             {
-                // Only one byte is restored: "255" gives 255, while "256" throws
-                // OverflowException.
-                return (byte)Convert.ToByte(val);
+                // Only one byte is restored, as a binary value: "255" gives { 255 }, while "256"
+                // throws OverflowException.
+                return new byte[] { Convert.ToByte(val) };
             }
 
             return null;

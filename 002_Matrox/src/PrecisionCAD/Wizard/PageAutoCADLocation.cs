@@ -185,11 +185,13 @@ namespace Matrox.PrecisionCAD.Wizard
 					mInstallButtonEnabled = true;
 
 					// If no product key lists this folder, the folder is still stored and shown,
-					// but Install is turned off and a manual-configuration warning appears.
+					// but Install is turned off, the registry location is cleared and a
+					// manual-configuration warning appears.
 					if(NewLocationIsValid(tmpStrLocation) == false)
 					{
 						// Registry path not found
 						mInstallButtonEnabled = false;
+						FormWizard.InstallRegistryLocation = null;
 
 						string messageBoxTitle = StringManager.GetString("Message.Warning.Title");
 						string messageBoxText = StringManager.GetString("Message.Warning.ManualConfiguration.Text");
@@ -302,6 +304,7 @@ namespace Matrox.PrecisionCAD.Wizard
 							FormWizard.InstallRegistryLocation = possibleKey.Name;
 							possibleKey.Flush();
 							possibleKey.Close();
+							foundKey.Close();
 							return true;
 						}
 
@@ -322,8 +325,8 @@ namespace Matrox.PrecisionCAD.Wizard
 			if(this.Visible)
 			{
 				// Recomputed each time the page is shown, so Install is enabled whenever a path is
-				// displayed.
-				mInstallButtonEnabled = TextBoxLocation.Text != "";
+				// displayed that a product key lists.
+				mInstallButtonEnabled = TextBoxLocation.Text != "" && FormWizard.InstallRegistryLocation != null;
 				mWizard.UpdateWizardControls(this);
 			}
 		}

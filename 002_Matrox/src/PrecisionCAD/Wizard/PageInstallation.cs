@@ -243,10 +243,10 @@ namespace Matrox.PrecisionCAD.Wizard
 				Directory.CreateDirectory(Path.GetDirectoryName(tmpDestination));
 
 			// Copy the driver at the specified location
-			Win32.CopyFile(tmpSource, tmpDestination, false);
+			bool tmpCopied = Win32.CopyFile(tmpSource, tmpDestination, false);
 			mXmlManipulation.AddFileToUninstall(tmpDestination, Constants.UninstallType.Driver);
 			
-			PictureBoxFilesStatus.Image = Matrox.ResourceManagement.SolvitraResourceReader.ReadImage( System.Reflection.Assembly.GetExecutingAssembly(), "Installed.png");
+			PictureBoxFilesStatus.Image = Matrox.ResourceManagement.SolvitraResourceReader.ReadImage( System.Reflection.Assembly.GetExecutingAssembly(), tmpCopied ? "Installed.png" : "InstallFailed.png");
 		}
 
 		// Real task taking place to copy/custom the registry
@@ -285,7 +285,9 @@ namespace Matrox.PrecisionCAD.Wizard
 				if(tmpRegistry != null)
 				{
 					// Create a new registry key
-					tmpRegistry = tmpRegistry.CreateSubKey("3DGS Configuration\\GSHEIDI10");
+					RegistryKey tmpProductKey = tmpRegistry;
+					tmpRegistry = tmpProductKey.CreateSubKey("3DGS Configuration\\GSHEIDI10");
+					tmpProductKey.Close();
 					tmpRegOK = true;
 				}
 				else
@@ -388,7 +390,9 @@ namespace Matrox.PrecisionCAD.Wizard
 			if(tmpRegistry != null)
 			{
 				// Create a new registry key
-				tmpRegistry = tmpRegistry.CreateSubKey("Matrox PrecisionCAD Uninstaller");
+				RegistryKey tmpUninstallKey = tmpRegistry;
+				tmpRegistry = tmpUninstallKey.CreateSubKey("Matrox PrecisionCAD Uninstaller");
+				tmpUninstallKey.Close();
 
 				// Add certain keys to the XML so that it can be restored
 				Uninstaller.XmlManipulation.KeyAttributes tmpKeyEntry;

@@ -20,7 +20,6 @@ namespace PrecisionCAD.Tests
 
 			link.Image = image;
 			link.HoveringImage = hovering;
-			link.Enabled = false;
 
 			Assert.Equal(4, link.Image.Width);
 			Assert.Equal(4, link.HoveringImage.Width);

@@ -52,11 +52,8 @@ namespace Matrox.PrecisionCAD
 					//in this situation the registry key still exists
 					IntPtr hResult = IntPtr.Zero;
 					bool foundKey = false;
-					// The unchecked cast of -2147483646 gives 0x80000002, the same value as
-					// Win32.HKEY_LOCAL_MACHINE, and the path matches
-					// RegistryEntries.PrecisionCADVolatile. Only a return of 0 counts as found, so
-					// any failure to open lets setup go on.
-					if (Win32.RegOpenKey(unchecked((uint)-2147483646), "Software\\Matrox\\PrecisionCAD",ref hResult) == 0)
+					// Only ERROR_SUCCESS counts as found, so any failure to open lets setup go on.
+					if (Win32.RegOpenKey(Win32.HKEY_LOCAL_MACHINE, RegistryEntries.PrecisionCADVolatile,ref hResult) == Win32.ERROR_SUCCESS)
 					{
 						// Only the key's existence matters, so the handle is released right away.
 						Win32.RegCloseKey(hResult);
@@ -143,9 +140,8 @@ namespace Matrox.PrecisionCAD
 			// the added backslash.
 			string szDir = System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
 
-			// It looks beside the executable, not in the Drv subdirectory, and repeats
-			// FileDirectoryNames.PrecisionCADDriverFilename as a literal.
-			return System.IO.File.Exists(szDir + @"\mtxpar7.hdi");
+			// It looks beside the executable, not in the Drv subdirectory.
+			return System.IO.File.Exists(szDir + "\\" + FileDirectoryNames.PrecisionCADDriverFilename);
 		}
     }
 }

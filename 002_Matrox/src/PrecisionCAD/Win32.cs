@@ -16,8 +16,7 @@ namespace Matrox.PrecisionCAD
 		public const int REG_OPTION_VOLATILE            = 0x00000001;
 		public const int ERROR_SUCCESS                  = 0;
 		/// <summary>
-		/// 0x80000002 is out of int range, hence uint; Main passes the same value through an
-		/// unchecked cast.
+		/// 0x80000002 is out of int range, hence uint.
 		/// </summary>
 		public const uint HKEY_LOCAL_MACHINE = 0x80000002;
 

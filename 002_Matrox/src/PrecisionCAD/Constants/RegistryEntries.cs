@@ -27,7 +27,8 @@ namespace Matrox.PrecisionCAD.Constants
 		public const string PowerDeskPath = @"Software\Matrox\PowerDesk\Version8\CurrentSettings\Paths";
 
 		/// <summary>
-		/// Main probes this same path as a separate string literal, so keep the two in step.
+		/// Created volatile by the uninstaller when a restart is pending; Main refuses to install
+		/// while it exists.
 		/// </summary>
 		public const string PrecisionCADVolatile = @"Software\Matrox\PrecisionCAD";
 	}

@@ -154,7 +154,7 @@ namespace Matrox.PrecisionCAD.Uninstaller
 
             // Uninstall the files
             XmlManipulation oXmlManipulation = new XmlManipulation(
-                EntryPoint.GetSetupInstallPath() + "\\PrecisionCADSetup.xml",
+                EntryPoint.GetSetupInstallPath() + "\\" + Constants.FileDirectoryNames.XmlFilename,
                 false
                 );
             // The driver's registry entries and files go first, and the remover's own entries and
@@ -181,9 +181,9 @@ namespace Matrox.PrecisionCAD.Uninstaller
                 // harmless.
                 hResult = Win32.RegCreateKeyEx(
                     Win32.HKEY_LOCAL_MACHINE,
-                    "Software\\Matrox\\PrecisionCAD",
+                    Constants.RegistryEntries.PrecisionCADVolatile,
                     0, null,
-                    1,
+                    Win32.REG_OPTION_VOLATILE,
                     IntPtr.Zero, 
                     IntPtr.Zero, 
                     ref hKey, 

@@ -270,14 +270,14 @@ namespace Matrox.PrecisionCAD.Uninstaller
                                 catch(UnauthorizedAccessException)
                                 {
                                     /*File is locked, mark it for reboot deletion*/
-                                    Win32.MoveFileEx(reader.Value, null, 4);
+                                    Win32.MoveFileEx(reader.Value, null, Win32.MOVEFILE_DELAY_UNTIL_REBOOT);
                                     // Tells the caller that a restart is needed to finish.
                                     EntryPoint.Reboot = true;
                                 }
                                 catch(IOException)
                                 {
                                     /*File is in use, mark it for reboot deletion*/
-                                    Win32.MoveFileEx(reader.Value, null, 4);
+                                    Win32.MoveFileEx(reader.Value, null, Win32.MOVEFILE_DELAY_UNTIL_REBOOT);
                                     EntryPoint.Reboot = true;
                                 }
                                 exit = false;

@@ -230,7 +230,7 @@ namespace Matrox.PrecisionCAD.Wizard
 			string openFileDialog = Environment.GetFolderPath(Environment.SpecialFolder.System);
 
 			// Register key to find the possible location
-			RegistryKey foundKey = Registry.LocalMachine.OpenSubKey("Software\\AutoDesk\\AutoCAD\\R15.0");
+			RegistryKey foundKey = Registry.LocalMachine.OpenSubKey(Constants.RegistryEntries.AutoCADBaseKey);
 
 			// Default
 			FormWizard.InstallLocation = openFileDialog;
@@ -247,7 +247,7 @@ namespace Matrox.PrecisionCAD.Wizard
 
 				if(possibleKey != null)
 				{
-					string regKey = (string) possibleKey.GetValue("AcadLocation");
+					string regKey = (string) possibleKey.GetValue(Constants.RegistryValues.AutoCADLocation);
 
 					// If the registry entry is not null
 					if(regKey != null)
@@ -284,7 +284,7 @@ namespace Matrox.PrecisionCAD.Wizard
 		private bool NewLocationIsValid(string newLocation)
 		{
 			// Register key to find the possible location
-			RegistryKey foundKey = Registry.LocalMachine.OpenSubKey("Software\\AutoDesk\\AutoCAD\\R15.0");
+			RegistryKey foundKey = Registry.LocalMachine.OpenSubKey(Constants.RegistryEntries.AutoCADBaseKey);
 
 			if(foundKey != null)
 			{
@@ -296,9 +296,9 @@ namespace Matrox.PrecisionCAD.Wizard
 
 					if(possibleKey != null)
 					{
-						string regKey = (string) possibleKey.GetValue("AcadLocation");
+						string regKey = (string) possibleKey.GetValue(Constants.RegistryValues.AutoCADLocation);
 
-						// If the registry entry is not null
+						// If this product key lists the folder
 						if(newLocation == regKey)
 						{
 							FormWizard.InstallRegistryLocation = possibleKey.Name;

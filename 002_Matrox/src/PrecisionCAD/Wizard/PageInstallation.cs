@@ -39,8 +39,8 @@ namespace Matrox.PrecisionCAD.Wizard
 			mSetupInstallPath = EntryPoint.GetSetupInstallPath();
 			// The uninstall XML sits in the setup install path and lists itself as an Uninstaller
 			// file, so uninstalling also removes it.
-			mXmlManipulation = new Uninstaller.XmlManipulation(mSetupInstallPath + "\\PrecisionCADSetup.xml", true);
-			mXmlManipulation.AddFileToUninstall(mSetupInstallPath + "\\PrecisionCADSetup.xml",  Constants.UninstallType.Uninstaller);
+			mXmlManipulation = new Uninstaller.XmlManipulation(mSetupInstallPath + "\\" + Constants.FileDirectoryNames.XmlFilename, true);
+			mXmlManipulation.AddFileToUninstall(mSetupInstallPath + "\\" + Constants.FileDirectoryNames.XmlFilename,  Constants.UninstallType.Uninstaller);
 		}
 
 		/// <summary>
@@ -235,8 +235,8 @@ namespace Matrox.PrecisionCAD.Wizard
 			PictureBoxFilesStatus.Image = Matrox.ResourceManagement.SolvitraResourceReader.ReadImage( System.Reflection.Assembly.GetExecutingAssembly(), "Installing.png");
 
 			// The driver file is taken from the folder the setup is running from.
-			string tmpSource = Application.StartupPath + "\\" + @"mtxpar7.hdi";
-			string tmpDestination = FormWizard.InstallLocation + @"\Drv\" + @"mtxpar7.hdi";
+			string tmpSource = Application.StartupPath + "\\" + Constants.FileDirectoryNames.PrecisionCADDriverFilename;
+			string tmpDestination = FormWizard.InstallLocation + Constants.FileDirectoryNames.PrecisionCADDriverSubDirectory + Constants.FileDirectoryNames.PrecisionCADDriverFilename;
 			
 			// The Drv folder is created first so the copy has a target directory.
 			if(!Directory.Exists(Path.GetDirectoryName(tmpDestination)))
@@ -256,7 +256,7 @@ namespace Matrox.PrecisionCAD.Wizard
 
 			bool tmpRegOK = false;
 
-			string tmpStrRegValue = FormWizard.InstallRegistryLocation + "\\3DGS Configuration\\GSHEIDI10";
+			string tmpStrRegValue = FormWizard.InstallRegistryLocation + "\\" + Constants.RegistryEntries.AutoCADDriverSubKey;
 			// Strips everything through the first backslash to get a path relative to HKLM. For
 			// example, "HKEY_LOCAL_MACHINE\Software\AutoDesk\AutoCAD\R15.0\X\3DGS
 			// Configuration\GSHEIDI10" becomes "Software\AutoDesk\AutoCAD\R15.0\X\3DGS
@@ -286,7 +286,7 @@ namespace Matrox.PrecisionCAD.Wizard
 				{
 					// Create a new registry key
 					RegistryKey tmpProductKey = tmpRegistry;
-					tmpRegistry = tmpProductKey.CreateSubKey("3DGS Configuration\\GSHEIDI10");
+					tmpRegistry = tmpProductKey.CreateSubKey(Constants.RegistryEntries.AutoCADDriverSubKey);
 					tmpProductKey.Close();
 					tmpRegOK = true;
 				}
@@ -315,9 +315,9 @@ namespace Matrox.PrecisionCAD.Wizard
 				Uninstaller.XmlManipulation.KeyValue tmpKeyValue;
 
 				// Set "CustomHeidiDriver" value to "mtxpar7.hdi"
-				tmpStrEntry = tmpRegistry.GetValue("CustomHeidiDriver");
-				tmpRegistry.SetValue("CustomHeidiDriver", "mtxpar7.hdi");
-				tmpKeyValue.name = "CustomHeidiDriver";
+				tmpStrEntry = tmpRegistry.GetValue(Constants.RegistryValues.PrecisionCADDriverFile);
+				tmpRegistry.SetValue(Constants.RegistryValues.PrecisionCADDriverFile, Constants.FileDirectoryNames.PrecisionCADDriverFilename);
+				tmpKeyValue.name = Constants.RegistryValues.PrecisionCADDriverFile;
 				tmpKeyValue.type = Constants.RegistryValueTypes.String.ToString();
 				tmpKeyValue.action = Constants.UninstallAction.Restore;
 				if(tmpStrEntry != null)
@@ -327,9 +327,9 @@ namespace Matrox.PrecisionCAD.Wizard
 				mXmlManipulation.AddRegistryValueToUninstall(tmpKeyValue, Constants.UninstallType.Driver);
 		
 				// Set "CustomHeidiDriverPath" value to the "Drv" folder of the install location
-				tmpStrEntry = tmpRegistry.GetValue("CustomHeidiDriverPath");
-				tmpRegistry.SetValue("CustomHeidiDriverPath", FormWizard.InstallLocation + @"\Drv\");
-				tmpKeyValue.name = "CustomHeidiDriverPath";
+				tmpStrEntry = tmpRegistry.GetValue(Constants.RegistryValues.PrecisionCADDriverPath);
+				tmpRegistry.SetValue(Constants.RegistryValues.PrecisionCADDriverPath, FormWizard.InstallLocation + Constants.FileDirectoryNames.PrecisionCADDriverSubDirectory);
+				tmpKeyValue.name = Constants.RegistryValues.PrecisionCADDriverPath;
 				tmpKeyValue.type = Constants.RegistryValueTypes.String.ToString();
 				tmpKeyValue.action = Constants.UninstallAction.Restore;
 				if(tmpStrEntry != null)
@@ -339,10 +339,10 @@ namespace Matrox.PrecisionCAD.Wizard
 				mXmlManipulation.AddRegistryValueToUninstall(tmpKeyValue, Constants.UninstallType.Driver);
 
 				// Set "Flags" dword value to "32" meaningless by the driver
-				tmpStrEntry = tmpRegistry.GetValue("Flags");
+				tmpStrEntry = tmpRegistry.GetValue(Constants.RegistryValues.PrecisionCADDriverFlags);
 				// An int is written as a DWORD, so this stores 32 as REG_DWORD.
-				tmpRegistry.SetValue("Flags", 32);
-				tmpKeyValue.name = "Flags";
+				tmpRegistry.SetValue(Constants.RegistryValues.PrecisionCADDriverFlags, 32);
+				tmpKeyValue.name = Constants.RegistryValues.PrecisionCADDriverFlags;
 				tmpKeyValue.type = Constants.RegistryValueTypes.DWord.ToString();
 				tmpKeyValue.action = Constants.UninstallAction.Restore;
 				// The original DWORD is stored as decimal text, for example "32".
@@ -384,20 +384,20 @@ namespace Matrox.PrecisionCAD.Wizard
 			mXmlManipulation.AddFileToUninstall(tmpDestinationLocation, Constants.UninstallType.Uninstaller);
 
 			// Prepare the control panel regsitry settings
-			RegistryKey tmpRegistry = Registry.LocalMachine.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Uninstall", true);
+			RegistryKey tmpRegistry = Registry.LocalMachine.OpenSubKey(Constants.RegistryEntries.Uninstall, true);
 			// If the Uninstall key cannot be opened for writing, no Add/Remove Programs entry is
 			// created and none is recorded.
 			if(tmpRegistry != null)
 			{
 				// Create a new registry key
 				RegistryKey tmpUninstallKey = tmpRegistry;
-				tmpRegistry = tmpUninstallKey.CreateSubKey("Matrox PrecisionCAD Uninstaller");
+				tmpRegistry = tmpUninstallKey.CreateSubKey(Constants.RegistryEntries.UninstallerSubKey);
 				tmpUninstallKey.Close();
 
 				// Add certain keys to the XML so that it can be restored
 				Uninstaller.XmlManipulation.KeyAttributes tmpKeyEntry;
 				tmpKeyEntry.root = Registry.LocalMachine.Name;
-				tmpKeyEntry.name = "Software\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\Matrox PrecisionCAD Uninstaller";
+				tmpKeyEntry.name = Constants.RegistryEntries.Uninstall + "\\" + Constants.RegistryEntries.UninstallerSubKey;
 				// Unlike the driver key, this whole key is deleted on uninstall.
 				tmpKeyEntry.delete = true;
 				mXmlManipulation.AddRegistryEntryToUninstall(tmpKeyEntry, Constants.UninstallType.Uninstaller);
@@ -406,8 +406,8 @@ namespace Matrox.PrecisionCAD.Wizard
 
 				// To set registry entry:
 				// [HKEY_LOCAL_MACHINE\Software\Microsoft\Windows\CurrentVersion\Uninstall\Matrox PrecisionCAD Uninstaller]
-				tmpRegistry.SetValue("DisplayName", "Matrox PrecisionCAD");
-				tmpKeyValue.name = "DisplayName";
+				tmpRegistry.SetValue(Constants.RegistryValues.DisplayName, Constants.RegistryValues.Uninstaller);
+				tmpKeyValue.name = Constants.RegistryValues.DisplayName;
 				tmpKeyValue.type = Constants.RegistryValueTypes.String.ToString();
 				// These values are new, so they are recorded for deletion with an empty original
 				// value.
@@ -417,8 +417,8 @@ namespace Matrox.PrecisionCAD.Wizard
 				
 				// Add/Remove Programs runs this command line, which is the copied setup followed
 				// by " /u".
-				tmpRegistry.SetValue("UninstallString", tmpDestinationLocation + " /u");
-				tmpKeyValue.name = "UninstallString";
+				tmpRegistry.SetValue(Constants.RegistryValues.UninstallString, tmpDestinationLocation + " /u");
+				tmpKeyValue.name = Constants.RegistryValues.UninstallString;
 				tmpKeyValue.type = Constants.RegistryValueTypes.String.ToString();
 				tmpKeyValue.action = Constants.UninstallAction.Delete;
 				tmpKeyValue.originalValue = "";

@@ -341,7 +341,7 @@ namespace Matrox.Controls
 			LinkLabelInternal.ActiveLinkColor = mDefaultActiveLinkColor;
 		}
 
-		public bool ShoudSerializeActiveLinkColor()
+		public bool ShouldSerializeActiveLinkColor()
 		{
 			// Returns true only when the color differs from the default.
 			return LinkLabelInternal.ActiveLinkColor.Equals( mDefaultActiveLinkColor ) ? false : true;
@@ -374,7 +374,7 @@ namespace Matrox.Controls
 			LinkLabelInternal.LinkColor = GetLinkColorByState();
 		}
 
-		public bool ShoudSerializeHoverLinkColor()
+		public bool ShouldSerializeHoverLinkColor()
 		{
 			return mHoverLinkColor.Equals( mDefaultHoverLinkColor ) ? false : true;
 		}
@@ -416,7 +416,7 @@ namespace Matrox.Controls
 			LinkLabelInternal.LinkColor = GetLinkColorByState();
 		}
 		
-		public bool ShoudSerializeLinkColor()
+		public bool ShouldSerializeLinkColor()
 		{
 			return mNormalLinkColor.Equals( mDefaultLinkColor ) ? false : true;
 		}

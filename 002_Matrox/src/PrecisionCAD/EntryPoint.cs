@@ -50,13 +50,13 @@ namespace Matrox.PrecisionCAD
 				{
 					//check if the install was already run without a reboot afterwards;
 					//in this situation the registry key still exists
-					IntPtr hResult = IntPtr.Zero;
+					IntPtr hKey = IntPtr.Zero;
 					bool foundKey = false;
 					// Only ERROR_SUCCESS counts as found, so any failure to open lets setup go on.
-					if (Win32.RegOpenKey(Win32.HKEY_LOCAL_MACHINE, RegistryEntries.PrecisionCADVolatile,ref hResult) == Win32.ERROR_SUCCESS)
+					if (Win32.RegOpenKey(Win32.HKEY_LOCAL_MACHINE, RegistryEntries.PrecisionCADVolatile,ref hKey) == Win32.ERROR_SUCCESS)
 					{
 						// Only the key's existence matters, so the handle is released right away.
-						Win32.RegCloseKey(hResult);
+						Win32.RegCloseKey(hKey);
 						foundKey = true; //we need to reboot before trying again
 
 					}

@@ -207,7 +207,7 @@ namespace Matrox.PrecisionCAD.Uninstaller
                 valueElement.AppendChild(childElement);
 
                 childElement = mXmlDocument.CreateElement("action");
-                // The enum name is stored and mapped back by GetActionFomString.
+                // The enum name is stored and mapped back by GetActionFromString.
                 childTextNode   = mXmlDocument.CreateTextNode(keyValue.action.ToString());
                 childElement.AppendChild(childTextNode);
                 valueElement.AppendChild(childElement);
@@ -372,7 +372,7 @@ namespace Matrox.PrecisionCAD.Uninstaller
                                     // one child and moves to the next, so the three reads take
                                     // type, action and originalValue in that order.
                                     keyInfo.type            = reader.ReadElementString("type");
-                                    keyInfo.action          = GetActionFomString(reader.ReadElementString("action"));
+                                    keyInfo.action          = GetActionFromString(reader.ReadElementString("action"));
                                     keyInfo.originalValue   = reader.ReadElementString("originalValue");
 
                                     // Values are applied using the entry's root and path, before
@@ -493,7 +493,7 @@ namespace Matrox.PrecisionCAD.Uninstaller
             return null;
         }
 
-        private Constants.UninstallAction GetActionFomString(string action)
+        private Constants.UninstallAction GetActionFromString(string action)
         {
             if(action == Constants.UninstallAction.Delete.ToString())
             {

@@ -227,13 +227,13 @@ namespace Matrox.PrecisionCAD.Wizard
 		private void PageAutoCADLocation_Load(object sender, System.EventArgs e)
 		{
 			// Generate the possible location
-			string openFileDialog = Environment.GetFolderPath(Environment.SpecialFolder.System);
+			string systemFolder = Environment.GetFolderPath(Environment.SpecialFolder.System);
 
 			// Register key to find the possible location
 			RegistryKey foundKey = Registry.LocalMachine.OpenSubKey(Constants.RegistryEntries.AutoCADBaseKey);
 
 			// Default
-			FormWizard.InstallLocation = openFileDialog;
+			FormWizard.InstallLocation = systemFolder;
 			// PageInstallation derives the driver's registry path from this value.
 			FormWizard.InstallRegistryLocation = null;
 
@@ -247,13 +247,13 @@ namespace Matrox.PrecisionCAD.Wizard
 
 				if(possibleKey != null)
 				{
-					string regKey = (string) possibleKey.GetValue(Constants.RegistryValues.AutoCADLocation);
+					string acadLocation = (string) possibleKey.GetValue(Constants.RegistryValues.AutoCADLocation);
 
 					// If the registry entry is not null
-					if(regKey != null)
+					if(acadLocation != null)
 					{
 						// Save it into the settings
-						FormWizard.InstallLocation = regKey;
+						FormWizard.InstallLocation = acadLocation;
 						// This is the full key name, such as
 						// "HKEY_LOCAL_MACHINE\Software\AutoDesk\AutoCAD\R15.0\X". PageInstallation
 						// strips the first segment before reopening the key.
@@ -296,10 +296,10 @@ namespace Matrox.PrecisionCAD.Wizard
 
 					if(possibleKey != null)
 					{
-						string regKey = (string) possibleKey.GetValue(Constants.RegistryValues.AutoCADLocation);
+						string acadLocation = (string) possibleKey.GetValue(Constants.RegistryValues.AutoCADLocation);
 
 						// If this product key lists the folder
-						if(newLocation == regKey)
+						if(newLocation == acadLocation)
 						{
 							FormWizard.InstallRegistryLocation = possibleKey.Name;
 							possibleKey.Flush();

@@ -256,21 +256,21 @@ namespace Matrox.PrecisionCAD.Wizard
 
 			bool tmpRegOK = false;
 
-			string tmpStrRegValue = FormWizard.InstallRegistryLocation + "\\" + Constants.RegistryEntries.AutoCADDriverSubKey;
+			string tmpStrRegKey = FormWizard.InstallRegistryLocation + "\\" + Constants.RegistryEntries.AutoCADDriverSubKey;
 			// Strips everything through the first backslash to get a path relative to HKLM. For
 			// example, "HKEY_LOCAL_MACHINE\Software\AutoDesk\AutoCAD\R15.0\X\3DGS
 			// Configuration\GSHEIDI10" becomes "Software\AutoDesk\AutoCAD\R15.0\X\3DGS
 			// Configuration\GSHEIDI10".
-			tmpStrRegValue = tmpStrRegValue.Remove(0, tmpStrRegValue.IndexOf("\\") + 1);
+			tmpStrRegKey = tmpStrRegKey.Remove(0, tmpStrRegKey.IndexOf("\\") + 1);
 				
 			// Go browse to the registry location
-			RegistryKey tmpRegistry = Registry.LocalMachine.OpenSubKey(tmpStrRegValue, true);
+			RegistryKey tmpRegistry = Registry.LocalMachine.OpenSubKey(tmpStrRegKey, true);
 
 			// To build remove entry
 			Uninstaller.XmlManipulation.KeyAttributes tmpKeyEntry;
 			// The uninstall record names the GSHEIDI10 path even when that key has to be created
 			// below.
-			tmpKeyEntry.name = tmpStrRegValue;
+			tmpKeyEntry.name = tmpStrRegKey;
 
 			// If GSHEIDI10 is missing, the product key is opened and the subkey path is created
 			// under it. If the product key is missing too, no values are written and the warning
@@ -278,8 +278,8 @@ namespace Matrox.PrecisionCAD.Wizard
 			if(tmpRegistry == null)
 			{
 				// Override the subkey
-				tmpStrRegValue = FormWizard.InstallRegistryLocation.Remove(0, FormWizard.InstallRegistryLocation.IndexOf("\\") + 1);
-				tmpRegistry = Registry.LocalMachine.OpenSubKey(tmpStrRegValue, true);
+				tmpStrRegKey = FormWizard.InstallRegistryLocation.Remove(0, FormWizard.InstallRegistryLocation.IndexOf("\\") + 1);
+				tmpRegistry = Registry.LocalMachine.OpenSubKey(tmpStrRegKey, true);
 			
 				// If the registry entry is not null
 				if(tmpRegistry != null)

@@ -514,13 +514,13 @@ namespace Matrox.PrecisionCAD.Uninstaller
             // match.
             if(type.ToLower() == "string")
             {                          
-                return (object)val;
+                return val;
             }
             else if(type.ToLower() == "dword")
             {
                 // Parses a decimal number, for example "42" becomes 42. Text outside the Int32
                 // range throws OverflowException.
-                return (int)Convert.ToInt32(val,10);
+                return Convert.ToInt32(val,10);
             }
             else if(type.ToLower() == "binary")
             {

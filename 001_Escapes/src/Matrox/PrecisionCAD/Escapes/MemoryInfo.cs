@@ -9,7 +9,7 @@ namespace Matrox.PrecisionCAD.Escapes {
     /// Adds local and AGP memory as unsigned so a sum past 2 GB stays positive, then shifts right
     /// by 20 to give megabytes; 96 MB plus 32 MB gives 128.
     /// </summary>
-    public int Size { get { return (int)((uint)(mpoOut->VideoMem + mpoOut->AGPMem) >> 20); } }
+    public int Size { get { return (int)((mpoOut->VideoMem + mpoOut->AGPMem) >> 20); } }
 
     #region Constructors
 
